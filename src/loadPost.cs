@@ -91,7 +91,6 @@ public class loadPost : MonoBehaviour
     public void getNews()
     {
         Debug.Log("Traigo nuevos post");
-        idTopPost = string.Empty;
         StartCoroutine(getPost(
             "{\"@limit\":\"" + LimitPost + "\",\"@where\":\"id>" + idTopPost + "\"}",
             true));

@@ -80,5 +80,6 @@ public sealed class Escenario : IDisposable
 	{
 		Console.SetOut(consola);
 		servicio.Detener();
+		try { Directory.Delete(carpeta, true); } catch (IOException) { }
 	}
 }

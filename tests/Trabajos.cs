@@ -82,6 +82,7 @@ public class Trabajos
 		Assert.Equal(new[] { "6", "5", "4", "3", "2", "1" }, grid.Cast<Transform>().Select(t => t.name));
 		Assert.Contains("{\"@order\":\"id desc\",\"@limit\":\"4\",\"@where\":\"id<3\"}", e.Log);
 		Assert.Equal("Promoción 5", e.Texto("pnlPost/scroll/grid/5/txtTitle"));
+		Assert.Equal("Texto 5", e.Texto("pnlPost/scroll/grid/5/txtDes"));
 		Assert.Equal("Info", e.Texto("pnlPost/scroll/grid/5/txtInfo"));
 		Assert.Equal("", e.Texto("pnlPost/scroll/grid/6/txtInfo"));
 		Assert.Equal(3, Jugador.Buscar("pnlPost/scroll/grid/5/pnlImg/imgPublish").GetComponent<Image>().sprite.texture.height);

@@ -7,11 +7,11 @@ using System.Linq;
 
 public class JSONObject
 {
-	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
+	enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
-	public Type type = Type.NULL;
+	Type type = Type.NULL;
+	List<string> keys;
 	public List<JSONObject> list;
-	public List<string> keys;
 	public string str;
 
 	JSONObject() { }

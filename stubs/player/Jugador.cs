@@ -29,7 +29,7 @@ public class Jugador
 	{
 		string[] p = linea.Trim().Split(' ', 3);
 		if (p[0] == "screen") return Pantalla();
-		GameObject go = p.Length > 1 ? Buscar(p[1]) : null;
+		GameObject go = p[0] != "wait" && p.Length > 1 ? Buscar(p[1]) : null;
 		if (p[0] == "wait")
 			for (float t = 0; t < float.Parse(p[1], CultureInfo.InvariantCulture); t += cuadro) EngineLoop.Step(cuadro);
 		else if (p[0] == "type" && go?.GetComponent<InputField>() != null) go.GetComponent<InputField>().text = p.Length > 2 ? p[2] : "";

@@ -7,7 +7,7 @@ public class Usuario : MonoBehaviour
     public string nombre;
     public string fechaNac;
     public string password;
-    public int telefono;
+    public long telefono;
     public bool genero;
     public int puntos;
     public int verificado;
@@ -19,7 +19,7 @@ public class Usuario : MonoBehaviour
          string nombre,
          string fechaNac,
          string password,
-         int telefono,
+         long telefono,
          bool genero,
          int puntos,
          int verificado,
@@ -51,7 +51,7 @@ public class Usuario : MonoBehaviour
                         jsonRegistros.GetField("nombre").IsNull ? string.Empty : jsonRegistros.GetField("nombre").str,
                         jsonRegistros.GetField("fechaNac").IsNull ? string.Empty : jsonRegistros.GetField("fechaNac").str,
                         jsonRegistros.GetField("password").IsNull ? string.Empty : jsonRegistros.GetField("password").str,
-                        jsonRegistros.GetField("telefono").IsNull ? 0 : int.Parse(jsonRegistros.GetField("telefono").str),
+                        jsonRegistros.GetField("telefono").IsNull ? 0 : long.Parse(jsonRegistros.GetField("telefono").str),
                         jsonRegistros.GetField("genero").IsNull ? "0" == "1" : jsonRegistros.GetField("genero").str == "1" ,
                         jsonRegistros.GetField("puntos").IsNull ? 0 : int.Parse(jsonRegistros.GetField("puntos").str),
                         jsonRegistros.GetField("verificado").IsNull ? 0 : int.Parse(jsonRegistros.GetField("verificado").str),

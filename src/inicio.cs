@@ -195,6 +195,7 @@ public static class inicio {
 	static GameObject entrada(string nombre, GameObject padre){
 		GameObject go = crear(nombre, padre);
 		go.AddComponent<InputField>();
+		go.AddComponent<Image>();
 		return go;
 	}
 

@@ -20,7 +20,7 @@ public class listaViews : MonoBehaviour {
 
 				}
 				if(topBarTexto != null)
-					if(string.IsNullOrEmpty(topBarTexto.GetComponent<Text>().text)){
+					if(topBarTexto.GetComponent<Text>().text != referencias[i].textMenu){
 					Debug.Log("cambio txt"+ topBarTexto.GetComponent<Text>().text);
 					topBarTexto.SetActive(referencias[i].showMenu);
 					topBarTexto.GetComponent<Text>().text = referencias[i].textMenu;

@@ -126,6 +126,8 @@ public class loadPost : MonoBehaviour
         }
         else
         {
+            txtService = null;
+            jsonService = null;
             Camera.main.GetComponent<manager>().sendMsj("error", "Fallo en getPost " + w.error + " \n " + w.url, true);
         }
         //Call to create 
@@ -167,6 +169,7 @@ public class loadPost : MonoBehaviour
 
     IEnumerator loadTextureFromUrl(string url)
     {
+        curImage = null;
         UnityWebRequest www = UnityWebRequestTexture.GetTexture(url);
         yield return www.SendWebRequest();
 
@@ -179,6 +182,7 @@ public class loadPost : MonoBehaviour
             // Get downloaded texture
             curImage = DownloadHandlerTexture.GetContent(www);            
         }
+        www.Dispose();
     }
 
     IEnumerator createPost(JSONObject json, bool news)
@@ -220,9 +224,12 @@ public class loadPost : MonoBehaviour
             {
                 string urlImg = post.GetField("linkImg").str.Replace("\\", string.Empty);
                 yield return StartCoroutine(loadTextureFromUrl(urlImg));
-                Sprite foto = Sprite.Create(curImage, new Rect(0, 0, curImage.width,curImage.height),
-                                 new Vector2(0, 0));
-                pnlPost.transform.Find("pnlImg").transform.Find("imgPublish").GetComponent<Image>().sprite = foto;
+                if (curImage != null)
+                {
+                    Sprite foto = Sprite.Create(curImage, new Rect(0, 0, curImage.width,curImage.height),
+                                     new Vector2(0, 0));
+                    pnlPost.transform.Find("pnlImg").transform.Find("imgPublish").GetComponent<Image>().sprite = foto;
+                }
             }
 
             pnlPost.GetComponent<pnlPublicacion>().ventana = ventana;

@@ -11,7 +11,7 @@ public class login : MonoBehaviour
     private string password;
     private manager m;
 
-    void update()
+    void Update()
     {
         if (inputCorreoTelefono.GetComponent<InputField>().isFocused)
         {
@@ -26,8 +26,8 @@ public class login : MonoBehaviour
 
     string getStrWsParams(string usuario, string password)
     {
-        usuario = usuario == null ? null : usuario.Replace("'", "''");
-        password = password == null ? null : password.Replace("'", "''");
+        usuario = usuario == null ? null : usuario.Replace("'", "''").Replace("\\", "\\\\").Replace("\"", "\\\"");
+        password = password == null ? null : password.Replace("'", "''").Replace("\\", "\\\\").Replace("\"", "\\\"");
         return "method=get&res=appuser&param={\"@where\":\"(email='" + usuario + "' or telefono='" + usuario + "') and password='" + password + "'\"}";
     }
 
@@ -83,7 +83,7 @@ public class login : MonoBehaviour
                     if (!jsonRegistros.IsNull)
                     {
                         m.usuario.Nuevo(jsonRegistros);
-                        m.saveTxt("session.txt", w.text);
+                        m.saveTxt("session.txt", w.text.Replace("\"password\":\"" + m.usuario.password + "\"", "\"password\":null"));
                     }
                     m.sendMsj("success","Bienvenido " + m.decodeUTF8(m.usuario.nombre) + " al App Raltavex",true);
                     listaViews l = Camera.main.GetComponent<listaViews>();

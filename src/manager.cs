@@ -50,8 +50,8 @@ public class manager : MonoBehaviour {
 		yield return wAppUser;
 		Debug.Log (wAppUser.error);
 		if (!string.IsNullOrEmpty (wAppUser.error)) {
-			sendMsj ("error", wAppUser.error + wAppUser.url);
 			sendMsj ("loading", string.Empty, false);
+			sendMsj ("error", wAppUser.error + wAppUser.url);
 		}else {
 			if(wAppUser.text == "[]"){
 				sendMsj ("error", "Acceso Incorrecto");
@@ -60,7 +60,7 @@ public class manager : MonoBehaviour {
 				if(!jsonAppUser.IsNull){
 					usuario.Nuevo(jsonAppUser);
 					Debug.Log(wAppUser.text);
-					saveTxt("session.txt",wAppUser.text);
+					saveTxt("session.txt",wAppUser.text.Replace("\"password\":\"" + usuario.password + "\"", "\"password\":null"));
 				}
 				sendMsj("success","Bienvenido " + decodeUTF8(usuario.nombre) + " al App Raltavex");
 				listaViews viewList = Camera.main.GetComponent<listaViews>();
@@ -89,7 +89,7 @@ public class manager : MonoBehaviour {
 		if(string.IsNullOrEmpty(wPts.error)){
 			Debug.Log(wPts.text);
 			JSONObject json1 = new JSONObject(wPts.text);
-			if(json1.str != "[]"){
+			if(wPts.text != "[]"){
 				usuario.Nuevo(json1);
 				if(txtPts != null)
 					txtPts.GetComponent<Text>().text = usuario.puntos +" Puntos";

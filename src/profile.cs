@@ -120,7 +120,7 @@ public class profile : MonoBehaviour
 
             email = objCorreo.GetComponent<InputField>().text;
             tel = objTelefono.GetComponent<InputField>().text;
-            yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=get&res=appuser&param={\"@where\":\"(email='" + email.Replace("'", "''") + "' or telefono='" + tel.Replace("'", "''") + "') and id <> " + mana.usuario.id + "\"}");
+            yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=get&res=appuser&param={\"@where\":\"(email='" + email.Replace("'", "''") + (tel == string.Empty ? string.Empty : "' or telefono='" + tel.Replace("'", "''")) + "') and id <> " + mana.usuario.id + "\"}");
             if (Camera.main.GetComponent<manager>().wText != "[]")
             {
                 Camera.main.GetComponent<manager>().sendMsj("error", "Este correo o teléfono ya esta en uso", true);
@@ -142,13 +142,23 @@ public class profile : MonoBehaviour
         dia = pStrL(buttonDia.transform.Find("Key").GetComponent<Text>().text);
         mes = pStrL(buttonMes.transform.Find("Key").GetComponent<Text>().text);
         ano = pStrL(buttonAno.transform.Find("Key").GetComponent<Text>().text);
+        string fechaNac = ano + "-" + mes + "-" + dia;
+        if (fechaNac == "0-0-0")
+        {
+            fechaNac = string.Empty;
+        }
+        else if (!System.DateTime.TryParse(fechaNac, out _))
+        {
+            mana.sendMsj("error", "La fecha de nacimiento no es valida", true);
+            yield break;
+        }
         string parametros = "method=put&res=appuser&param=" + "{\"@where\":\"id=" + mana.usuario.id + "\"," +
                                          "\"nombre\":\"" + nombreUser + "\"," +
                                          "\"email\":\"" + email + "\"," +
                                          "\"telefono\":\"" + tel + "\"," +
                                          "\"password\":\"" + contra + "\"," +
                                          "\"genero\":\"" + sex + "\"," +
-                                         "\"fechaNac\":\"" + ano + "-" + mes + "-" + dia + "\"" +
+                                         "\"fechaNac\":\"" + fechaNac + "\"" +
                                          "}";
         yield return Camera.main.GetComponent<manager>().callServiceCoroutine(parametros);
 

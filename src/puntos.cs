@@ -88,7 +88,11 @@ public class puntos : MonoBehaviour
         WWW wResult = m.getWWWJson("put","accion", "{\"idAppUser\":\""+m.usuario.id.ToString()+"\",\"@where\":\"id="+idAccion.ToString()+"\"}");
         yield return wResult;
         Debug.Log("Resultado: " + wResult.text);
-        if (wResult.text != "null")
+        if (!string.IsNullOrEmpty(wResult.error))
+        {
+            m.sendMsj("error", "Revise su conexion a internet");
+        }
+        else if (wResult.text != "null")
         {
             m.usuario.puntos += puntos;
             puntosString.GetComponent<Text>().text = m.usuario.puntos.ToString() + " Puntos";
@@ -193,7 +197,7 @@ public class puntos : MonoBehaviour
         string n4text = n4.GetComponent<InputField>().text;
         string n5text = n5.GetComponent<InputField>().text;
         string cod = n1text + "-" + n2text + n3text + n4text + n5text;
-        if (cod.ToLower().Equals(codigoVerificacion.ToLower()))
+        if (codigoVerificacion != null && cod.ToLower().Equals(codigoVerificacion.ToLower()))
         {
             guardarVerificacion();
         }

@@ -43,6 +43,7 @@ public class registro : MonoBehaviour {
 
     public void registrar()
     {
+        guardado = false;
         Camera.main.GetComponent<manager>().sendMsj("loading", null);
         StartCoroutine(registraCourotine());
         
@@ -57,7 +58,7 @@ public class registro : MonoBehaviour {
         }
         if (guardado)
         {
-            m.sendMsj("success", "Bienvenido "+m.usuario.nombre +" al App Raltavex");
+            m.sendMsj("success", "Bienvenido "+m.decodeUTF8(m.usuario.nombre) +" al App Raltavex");
             Camera.main.GetComponent<listaViews>().activarPaneles(panelsReferencia.panels.pnlPost);
         }
     }
@@ -81,7 +82,7 @@ public class registro : MonoBehaviour {
         {
             Correo = inpCorreo.GetComponent<InputField>().text;
             Telefono  = inpTelefono.GetComponent<InputField>().text;
-            yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=get&res=appuser&param={\"@where\":\"email='" + sqlStr(Correo) + "' or telefono='" + sqlStr(Telefono) + "'\"}");
+            yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=get&res=appuser&param={\"@where\":\"email='" + sqlStr(Correo) + (Telefono == string.Empty ? string.Empty : "' or telefono='" + sqlStr(Telefono)) + "'\"}");
             if (Camera.main.GetComponent<manager>().wText != "[]")
             {
                 Camera.main.GetComponent<manager>().sendMsj("error", "Este correo o teléfono ya esta en uso");
@@ -104,7 +105,17 @@ public class registro : MonoBehaviour {
         Dia = pStrL(btnDia.transform.Find("Key").GetComponent<Text>().text);
         Mes = pStrL(btnMes.transform.Find("Key").GetComponent<Text>().text);
         Ano = pStrL(btnAno.transform.Find("Key").GetComponent<Text>().text);
-        yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=post&res=appuser&param={\"nombre\":\"" + NombreApellido + "\",\"email\":\"" + Correo + "\",\"telefono\":\"" + Telefono + "\",\"password\":\"" + Contrasena + "\",\"genero\":\"" + Sexo + "\",\"fechaNac\":\"" + Ano + "-" + Mes + "-" + Dia + "\"}");
+        string fechaNac = Ano + "-" + Mes + "-" + Dia;
+        if (fechaNac == "0-0-0")
+        {
+            fechaNac = string.Empty;
+        }
+        else if (!System.DateTime.TryParse(fechaNac, out _))
+        {
+            m.sendMsj("error", "La fecha de nacimiento no es valida");
+            yield break;
+        }
+        yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=post&res=appuser&param={\"nombre\":\"" + NombreApellido + "\",\"email\":\"" + Correo + "\",\"telefono\":\"" + Telefono + "\",\"password\":\"" + Contrasena + "\",\"genero\":\"" + Sexo + "\",\"fechaNac\":\"" + fechaNac + "\"}");
         if (Camera.main.GetComponent<manager>().wText == "{\"id\":0}")
         {
             Camera.main.GetComponent<manager>().sendMsj("error", "Conexion inestable por favor vuelva a intentarlo más tarde");
@@ -296,6 +307,6 @@ public class registro : MonoBehaviour {
 
     private string pStrL(string str)
     {
-        return Camera.main.GetComponent<manager>().encodeUTF8(str);
+        return Camera.main.GetComponent<manager>().encodeUTF8(str.Replace("\\", "\\\\").Replace("\"", "\\\""));
     }
 }

@@ -150,7 +150,7 @@ public class remember : MonoBehaviour {
     IEnumerator passwordCoroutine()
     {
         string pass1Str = pass1.GetComponent<InputField>().text;
-        yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=put&res=appuser&param={\"@where\":\"id=" + idRemember + "\",\"password\":\"" + pass1Str + "\"}");
+        yield return Camera.main.GetComponent<manager>().callServiceCoroutine("method=put&res=appuser&param={\"@where\":\"id=" + idRemember + "\",\"password\":\"" + pass1Str.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}");
         if (Camera.main.GetComponent<manager>().wText == "{\"id\":0}")
         {
             Camera.main.GetComponent<manager>().sendMsj("error", "Conexion inestable por favor vuelva a intentarlo más tarde");

@@ -17,7 +17,7 @@ public sealed class Escenario : IDisposable
 	static readonly HttpClient http = new HttpClient();
 	readonly TextWriter consola = Console.Out;
 	readonly StringWriter log = new StringWriter();
-	readonly Servicio servicio;
+	public readonly Servicio servicio;
 	public readonly string carpeta = Directory.CreateTempSubdirectory().FullName;
 	public readonly string url;
 	public Jugador app;

@@ -20,6 +20,10 @@ public class Trabajos
 		e.Abrir();
 		Assert.Equal("Bienvenido Anita al App Raltavex", e.Mensaje);
 		Assert.Equal("pnlPost", e.Panel);
+		Assert.DoesNotContain("clave", File.ReadAllText(Path.Combine(e.carpeta, "data", "session.txt")));
+		e.servicio.Detener();
+		e.Abrir();
+		Assert.Contains(e.url, e.Mensaje);
 		Application.internetReachability = NetworkReachability.NotReachable;
 		e.Abrir();
 		Assert.Equal("Conectate a internet para utilizar la aplicación", e.Mensaje);
@@ -29,7 +33,7 @@ public class Trabajos
 	public void Ingreso()
 	{
 		using var e = new Escenario();
-		e.Miembro();
+		e.Miembro(telefono: "5512345678");
 		e.Abrir();
 		e.Hacer("type pnlLogin/inpPassword clave", "tap pnlLogin/btnIngresar");
 		Assert.Equal("El correo o teléfono esta vacio", e.Mensaje);
@@ -37,9 +41,10 @@ public class Trabajos
 		Assert.Equal("Acceso Incorrecto", e.Mensaje);
 		e.Entrar("ana@x.com", "clave");
 		Assert.Equal("Bienvenido Ana al App Raltavex", e.Mensaje);
+		Assert.DoesNotContain("clave", File.ReadAllText(Path.Combine(e.carpeta, "data", "session.txt")));
 		File.Delete(Path.Combine(e.carpeta, "data", "session.txt"));
 		e.Abrir();
-		e.Entrar("5551234", "clave");
+		e.Entrar("5512345678", "clave");
 		Assert.Equal("pnlPost", e.Panel);
 		Assert.Equal("ana@x.com", Camera.main.GetComponent<Usuario>().email);
 	}
@@ -50,8 +55,8 @@ public class Trabajos
 		using var e = new Escenario();
 		e.Miembro();
 		e.Abrir();
-		e.Hacer("tap pnlLogin/btnRegistro", "type pnlRegistro/inpNombreApellido Luis", "type pnlRegistro/inpCorreo ana@x.com",
-			"type pnlRegistro/inpContrasena clave2", "tap pnlRegistro/btnRegistrar");
+		e.Hacer("tap pnlLogin/btnRegistro", "type pnlRegistro/inpNombreApellido José Luis", "type pnlRegistro/inpCorreo ana@x.com",
+			"type pnlRegistro/inpContrasena cla\"ve2", "tap pnlRegistro/btnRegistrar");
 		Assert.Equal("Este correo o teléfono ya esta en uso", e.Mensaje);
 		e.Hacer("type pnlRegistro/inpCorreo luis@x.com", "tap pnlRegistro/inpHombre",
 			"tap pnlRegistro/btnMes", "tap pnlRegistro/listBox/contenido/opcion(Clone)[2]",
@@ -60,12 +65,22 @@ public class Trabajos
 		Assert.Equal("Marzo", e.Texto("pnlRegistro/btnMes/Text"));
 		Assert.Null(Jugador.Buscar("pnlRegistro/listBox"));
 		e.Hacer("tap pnlRegistro/btnRegistrar");
-		Assert.Equal("Bienvenido Luis al App Raltavex", e.Mensaje);
+		Assert.Equal("Bienvenido José Luis al App Raltavex", e.Mensaje);
 		Assert.Equal("pnlPost", e.Panel);
 		string fila = e.Tienda("get", "appuser", "{\"email\":\"luis@x.com\"}");
 		Assert.Contains("\"genero\":\"1\",", fila);
 		Assert.Contains("\"fechaNac\":\"" + (DateTime.Now.Year - 30) + "-3-15\"", fila);
 		Assert.Contains("\"telefono\":\"0\"", fila);
+		Assert.Contains("\"password\":\"cla\\\"ve2\"", fila);
+
+		e.Hacer("tap Menu/btnPerfil", "tap pnlPerfil/btnCerrarSesion", "tap pnlLogin/btnRegistro", "tap pnlRegistro/btnRegistrar");
+		Assert.Equal("Este correo o teléfono ya esta en uso", e.Mensaje);
+		Assert.Equal("pnlRegistro", e.Panel);
+		e.Abrir();
+		e.Hacer("tap pnlLogin/btnRegistro", "type pnlRegistro/inpNombreApellido Eva", "type pnlRegistro/inpCorreo eva@x.com",
+			"type pnlRegistro/inpContrasena clave", "tap pnlRegistro/btnRegistrar");
+		Assert.Equal("pnlPost", e.Panel);
+		Assert.Contains("\"fechaNac\":\"\"", e.Tienda("get", "appuser", "{\"email\":\"eva@x.com\"}"));
 	}
 
 	[Fact]
@@ -75,7 +90,7 @@ public class Trabajos
 		e.Miembro();
 		for (int i = 1; i <= 6; i++)
 			e.Tienda("post", "post", "{\"titulo\":\"Promoción " + i + "\",\"mensaje\":\"Texto " + i + "\",\"info\":\"" + (i == 6 ? "" : "Info") + "\",\"linkFb\":\"" + (i == 6 ? "" : "http://fb.example/" + i)
-				+ "\",\"linkWeb\":\"http://web.example/" + i + "\",\"linkImg\":\"" + e.url + "img.png\"}");
+				+ "\",\"linkWeb\":\"http://web.example/" + i + "\",\"linkImg\":\"" + e.url + (i == 5 ? "no.png" : "img.png") + "\"}");
 		e.Abrir();
 		e.Entrar("ana@x.com", "clave");
 		Transform grid = Jugador.Buscar("pnlPost/scroll/grid").transform;
@@ -85,7 +100,8 @@ public class Trabajos
 		Assert.Equal("Texto 5", e.Texto("pnlPost/scroll/grid/5/txtDes"));
 		Assert.Equal("Info", e.Texto("pnlPost/scroll/grid/5/txtInfo"));
 		Assert.Equal("", e.Texto("pnlPost/scroll/grid/6/txtInfo"));
-		Assert.Equal(3, Jugador.Buscar("pnlPost/scroll/grid/5/pnlImg/imgPublish").GetComponent<Image>().sprite.texture.height);
+		Assert.Equal(3, Jugador.Buscar("pnlPost/scroll/grid/4/pnlImg/imgPublish").GetComponent<Image>().sprite.texture.height);
+		Assert.Null(Jugador.Buscar("pnlPost/scroll/grid/5/pnlImg/imgPublish").GetComponent<Image>().sprite);
 		Assert.Null(Jugador.Buscar("pnlPost/scroll/grid/6/pnlSend/btnLink"));
 		Assert.NotNull(Jugador.Buscar("pnlPost/scroll/grid/5/pnlSend/btnLink"));
 		Assert.Null(Jugador.Buscar("pnlPost/scroll/loadOlds"));
@@ -100,6 +116,11 @@ public class Trabajos
 		e.Hacer("tap pnlPost/ventana/btnCerrar", "tap pnlPost/scroll/grid/7/pnlSend/btnLink", "tap pnlPost/scroll/grid/7/pnlSend/btnCompartir");
 		Assert.Contains("OpenURL: http://fb.example/7", e.Log);
 		Assert.Contains("Compartir: Raltavex Premium Outlet Store - Nueva \n http://web.example/7", e.Log);
+
+		e.servicio.Detener();
+		e.Hacer("tap pnlPost/scroll/loadNews");
+		Assert.StartsWith("Fallo en getPost", e.Mensaje);
+		Assert.Equal(7, grid.Cast<Transform>().Count());
 	}
 
 	[Fact]
@@ -176,12 +197,15 @@ public class Trabajos
 		e.Hacer("type pnlPerfil/objCorreo beto@x.com", "tap pnlPerfil/btnGuardar");
 		Assert.Equal("Este correo o teléfono ya esta en uso", e.Mensaje);
 		e.Hacer("type pnlPerfil/objCorreo ana@x.com", "type pnlPerfil/objNombreApellido Ana Paula", "tap pnlPerfil/objHombre",
-			"tap pnlPerfil/buttonMes", "tap pnlPerfil/listBox/contenido/opcion(Clone)[11]", "tap pnlPerfil/btnGuardar");
+			"tap pnlPerfil/buttonDia", "tap pnlPerfil/listBox/contenido/opcion(Clone)[30]",
+			"tap pnlPerfil/buttonMes", "tap pnlPerfil/listBox/contenido/opcion(Clone)[1]", "tap pnlPerfil/btnGuardar");
+		Assert.Equal("La fecha de nacimiento no es valida", e.Mensaje);
+		e.Hacer("tap pnlPerfil/buttonMes", "tap pnlPerfil/listBox/contenido/opcion(Clone)[11]", "tap pnlPerfil/btnGuardar");
 		Assert.Equal("Perfil actualizado con exito", e.Mensaje);
 		Assert.Equal("pnlPost", e.Panel);
 		string fila = e.Tienda("get", "appuser", "{\"id\":\"1\"}");
 		Assert.Contains("\"nombre\":\"Ana Paula\"", fila);
-		Assert.Contains("\"fechaNac\":\"1990-12-7\"", fila);
+		Assert.Contains("\"fechaNac\":\"1990-12-31\"", fila);
 		Assert.Contains("\"genero\":\"1\"", fila);
 
 		e.Hacer("tap Menu/btnPerfil", "tap pnlPerfil/btnCerrarSesion");
@@ -201,12 +225,12 @@ public class Trabajos
 		e.Hacer("type pnlRemenber/pnlDos/n1 x", "tap pnlRemenber/pnlDos/btnValidar");
 		Assert.Equal("Codigo invalido verifica tu codigo o vuelve a enviar otro codigo", e.Mensaje);
 		for (int i = 0; i < 5; i++) e.Hacer("type pnlRemenber/pnlDos/n" + (i + 1) + " " + n[i]);
-		e.Hacer("tap pnlRemenber/pnlDos/btnValidar", "type pnlRemenber/pnlTres/inpPass1 nueva", "type pnlRemenber/pnlTres/inpPass2 otra", "tap pnlRemenber/pnlTres/btnCambiar");
+		e.Hacer("tap pnlRemenber/pnlDos/btnValidar", "type pnlRemenber/pnlTres/inpPass1 nue\"va", "type pnlRemenber/pnlTres/inpPass2 otra", "tap pnlRemenber/pnlTres/btnCambiar");
 		Assert.Equal("Tus contraseña no coinciden, verifica los dos datos", e.Mensaje);
-		e.Hacer("type pnlRemenber/pnlTres/inpPass2 nueva", "tap pnlRemenber/pnlTres/btnCambiar");
+		e.Hacer("type pnlRemenber/pnlTres/inpPass2 nue\"va", "tap pnlRemenber/pnlTres/btnCambiar");
 		Assert.Equal("Contraseña exitosamente modificada", e.Mensaje);
 		Assert.Equal("pnlLogin", e.Panel);
-		e.Entrar("ana@x.com", "nueva");
+		e.Entrar("ana@x.com", "nue\"va");
 		Assert.Equal("pnlPost", e.Panel);
 	}
 

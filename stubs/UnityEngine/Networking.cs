@@ -40,6 +40,9 @@ namespace UnityEngine.Networking
 
 		public bool isDone { get { return tarea != null && tarea.IsCompleted; } }
 
+		// The reply is held in managed memory only; nothing is left to release.
+		public void Dispose() { }
+
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			tarea = Pedir();

@@ -88,9 +88,9 @@ public class manager : MonoBehaviour {
 		yield return wPts;
 		if(string.IsNullOrEmpty(wPts.error)){
 			Debug.Log(wPts.text);
-			JSONObject json1 = new JSONObject(wPts.text);
+			JSONObject jsonPts = new JSONObject(wPts.text);
 			if(wPts.text != "[]"){
-				usuario.Nuevo(json1);
+				usuario.Nuevo(jsonPts);
 				if(txtPts != null)
 					txtPts.GetComponent<Text>().text = usuario.puntos +" Puntos";
 			}else{

@@ -134,10 +134,10 @@ public class registro : MonoBehaviour {
             else if (w.text != "[]")
             {
 
-                JSONObject a = new JSONObject(w.text);
-                if (!a.IsNull)
+                JSONObject jsonRegistros = new JSONObject(w.text);
+                if (!jsonRegistros.IsNull)
                 {
-                    m.usuario.Nuevo(a);
+                    m.usuario.Nuevo(jsonRegistros);
                     guardado = true;
                 }
             }

@@ -75,14 +75,14 @@ public class remember : MonoBehaviour {
                 else
                 {
 
-                    JSONObject a = new JSONObject(w.text);
-                    if (!a.IsNull)
+                    JSONObject jsonRegistros = new JSONObject(w.text);
+                    if (!jsonRegistros.IsNull)
                     {
-                        Debug.Log(a);
+                        Debug.Log(jsonRegistros);
                         string id = string.Empty;
                         string cod = string.Empty;
                         string estadoR = string.Empty;
-                        foreach (var obj in a.list)
+                        foreach (var obj in jsonRegistros.list)
                         {
                             id = obj.GetField("id").str;
                             cod = obj.GetField("codigo").str;

@@ -52,7 +52,7 @@ public class Usuario : MonoBehaviour
                         jsonRegistros.GetField("fechaNac").IsNull ? string.Empty : jsonRegistros.GetField("fechaNac").str,
                         jsonRegistros.GetField("password").IsNull ? string.Empty : jsonRegistros.GetField("password").str,
                         jsonRegistros.GetField("telefono").IsNull ? 0 : long.Parse(jsonRegistros.GetField("telefono").str),
-                        jsonRegistros.GetField("genero").IsNull ? "0" == "1" : jsonRegistros.GetField("genero").str == "1" ,
+                        jsonRegistros.GetField("genero").IsNull ? false : jsonRegistros.GetField("genero").str == "1" ,
                         jsonRegistros.GetField("puntos").IsNull ? 0 : int.Parse(jsonRegistros.GetField("puntos").str),
                         jsonRegistros.GetField("verificado").IsNull ? 0 : int.Parse(jsonRegistros.GetField("verificado").str),
                         jsonRegistros.GetField("fecha_registro").IsNull ? string.Empty : jsonRegistros.GetField("fecha_registro").str

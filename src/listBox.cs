@@ -20,7 +20,7 @@ public class listBox : MonoBehaviour {
 		}
 		foreach(var opcion in opciones){
 			
-			GameObject prefab =  (GameObject)Instantiate(prefabButton);
+			GameObject prefab =  Instantiate(prefabButton);
 			prefab.transform.SetParent(prefabPadre.transform); // setting button's parent to your container
 			prefab.SetActive(true);
 			prefab.transform.Find("Text").GetComponent<Text>().text = opcion.Value;

@@ -173,7 +173,7 @@ public class manager : MonoBehaviour {
 	}
 
 	public void saveTxt(string fileName,string data){
-		string path = Application.persistentDataPath.ToString () + "/data/";
+		string path = Application.persistentDataPath + "/data/";
 		Debug.Log (path);
 		if (!Directory.Exists (path)) {
 			Directory.CreateDirectory (path);
@@ -190,7 +190,7 @@ public class manager : MonoBehaviour {
 	}
 
 	public string readText(string fileName){
-		fileName = Application.persistentDataPath.ToString () + "/data/" + fileName;
+		fileName = Application.persistentDataPath + "/data/" + fileName;
 		Debug.Log (fileName);
 		if (File.Exists (fileName)) {
 			StreamReader stream = File.OpenText(fileName);

@@ -91,7 +91,7 @@ public class popCanjear : MonoBehaviour {
     public void aceptoCanje()
     {
         Camera.main.GetComponent<manager>().sendMsj("loading", null);
-        StartCoroutine(("setConfirmado"));
+        StartCoroutine("setConfirmado");
     }
     IEnumerator setConfirmado() {
 
@@ -120,7 +120,7 @@ public class popCanjear : MonoBehaviour {
     public void denegoCanje()
     {
         Camera.main.GetComponent<manager>().sendMsj("loading", null);
-        StartCoroutine(("denegarAccionCanje"));
+        StartCoroutine("denegarAccionCanje");
     }
     IEnumerator denegarAccionCanje()
     {

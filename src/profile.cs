@@ -46,17 +46,16 @@ public class profile : MonoBehaviour
         changeGenero(System.Convert.ToInt32(mana.usuario.genero));
         if (mana.usuario.fechaNac != string.Empty)
         {
-            string fechaString = mana.usuario.fechaNac;
-            System.DateTime fechaFormateada = System.Convert.ToDateTime(fechaString);
+            System.DateTime fechaFormateada = System.Convert.ToDateTime(mana.usuario.fechaNac);
             int day = fechaFormateada.Day;
-            Debug.Log(int.Parse(day.ToString()));
+            Debug.Log(day);
             int month = fechaFormateada.Month;
-            Debug.Log(int.Parse(month.ToString()));
+            Debug.Log(month);
             int year = fechaFormateada.Year;
-            Debug.Log(int.Parse(year.ToString()));            
-            addDays(int.Parse(fechaFormateada.Day.ToString()));
-            addMonts(int.Parse(fechaFormateada.Month.ToString()));
-            addYears(int.Parse(fechaFormateada.Year.ToString()));                    
+            Debug.Log(year);
+            addDays(day);
+            addMonts(month);
+            addYears(year);                    
         }
         else
         {

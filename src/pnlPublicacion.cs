@@ -29,9 +29,8 @@ public class pnlPublicacion : MonoBehaviour
     {
         idFb = transform.Find("txtFb").GetComponent<Text>().text;
         idFbPage = transform.Find("txtFbPage").GetComponent<Text>().text;
-        string url = idFb;
-        Debug.Log(url);
-        Application.OpenURL(url);
+        Debug.Log(idFb);
+        Application.OpenURL(idFb);
     }
 
     public string getIdPost()
